@@ -116,8 +116,8 @@ namespace EbenezerClientEditor
 			{
 				// settings.xml is in the path of the .exe
 				String path = Application.ExecutablePath;
-				path = path.Substring(0, path.LastIndexOf('\\'));
-				xDoc.Load(path + @"\settings.xml");
+				path = Path.GetDirectoryName(path);
+				xDoc.Load(Path.Combine(path, "settings.xml"));
 
 				var xNodes = xDoc.SelectNodes("/settings/definition");
 				// Clearing happens only after the document parsed, so a settings.xml that fails to
@@ -573,8 +573,8 @@ namespace EbenezerClientEditor
 			// gives null and the row is left blank.
 			if (m_types.ContainsKey(type))
 				return Type.GetType(m_types[type]);
-			if (m_types.ContainsValue(type))
-				return Type.GetType(type);
+			if (new List<string>(m_types.Values).Exists(v => v.Equals(type, StringComparison.OrdinalIgnoreCase)))
+				return Type.GetType(type, false, true);
 
 			return null;
 		}
