@@ -24,24 +24,24 @@ namespace EbenezerClientEditor.Tests
 
 		private readonly Timer m_boxes = new Timer { Interval = 100 };
 		private readonly List<string> m_unexpectedBoxes = new List<string>();
-		private bool m_answerYes;
+		private string m_answer;
 
-		// Answers message boxes from inside their modal loop: Yes where a test expects the save
-		// prompt, while any other box is closed and fails the test instead of blocking it.
+		// Answers message boxes from inside their modal loop with the button a test expects for the
+		// save prompt, while any other box is closed and fails the test instead of blocking it.
 		public FormTests()
 		{
 			m_boxes.Tick += (s, e) =>
 			{
 				foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
 				{
-					if (m_answerYes)
-						box.Controls.OfType<Button>().First(b => b.Text.Replace("&", "") == "Yes").PerformClick();
+					if (m_answer != null)
+						box.Controls.OfType<Button>().First(b => b.Text.Replace("&", "") == m_answer).PerformClick();
 					else
 					{
 						m_unexpectedBoxes.Add(box.Text);
 						box.Close();
 					}
-					m_answerYes = false;
+					m_answer = null;
 				}
 			};
 			m_boxes.Start();
@@ -216,8 +216,11 @@ namespace EbenezerClientEditor.Tests
 			form.Show();
 			Edit(form, 5, "9");
 
-			m_answerYes = true;
+			m_answer = "Yes";
 			Click(form, "exitToolStripMenuItem");
+			// Takes the quit message that Application.Exit posts, which would otherwise close the
+			// next test's message box unanswered.
+			Application.DoEvents();
 
 			Assert.Equal(9, BitConverter.ToInt16(Bytes(path), 0x38));
 		}
