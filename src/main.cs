@@ -40,8 +40,8 @@ namespace EbenezerClientEditor
                 m_memoryStream = new MemoryStream(m_file);
                 m_binaryWriter = new BinaryWriter(m_memoryStream);
 
-                //read from file
-                m_binaryReader = new BinaryReader(m_fileStream);
+                //read from the buffer, so unsaved writes are read back
+                m_binaryReader = new BinaryReader(m_memoryStream);
             }
             catch (Exception)
             {
@@ -314,7 +314,7 @@ namespace EbenezerClientEditor
         {
             try
             {
-                // Closing the reader also closes the file stream under it.
+                // Closing the reader also closes the memory stream under it.
                 m_binaryReader.Close();
                 m_binaryWriter.Close();
                 m_fileStream.Close();

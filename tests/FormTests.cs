@@ -184,12 +184,15 @@ namespace EbenezerClientEditor.Tests
 		{
 			WriteSettings(SAMPLE);
 			var form = new frmMain(new[] { SampleFile() });
+			Edit(form, 2, "8738");
 
 			WriteSettings("<definition name=\"Changed\" signature_offset=\"0\" signature_value=\"305419896\"><patch name=\"Port\" type=\"ushort\" offset=\"36\"/></definition>");
+			// Answered No, the edit is not saved yet but is still what the list shows and a save writes.
+			m_answer = "No";
 			Click(form, "reloadSettingsToolStripMenuItem");
 
 			Assert.Equal("Identified as Changed. Loaded 1 patches.", Status(form));
-			Assert.Equal(new[] { "4660" }, Values(form));
+			Assert.Equal(new[] { "8738" }, Values(form));
 		}
 
 		[Fact]
