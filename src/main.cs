@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Windows.Forms;
 
 namespace EbenezerClientEditor
@@ -36,12 +37,13 @@ namespace EbenezerClientEditor
                 m_file = new byte[m_fileStream.Length];
                 m_fileStream.Read(m_file, 0, (int)m_fileStream.Length);
                 // The memory stream wraps the fixed-size buffer, so writes past the loaded length
-                // throw and the file size never changes.
+                // throw and the file size never changes. Latin-1 keeps one byte per character, so
+                // max_length counts bytes too.
                 m_memoryStream = new MemoryStream(m_file);
-                m_binaryWriter = new BinaryWriter(m_memoryStream);
+                m_binaryWriter = new BinaryWriter(m_memoryStream, Encoding.GetEncoding("iso-8859-1"));
 
                 //read from the buffer, so unsaved writes are read back
-                m_binaryReader = new BinaryReader(m_memoryStream);
+                m_binaryReader = new BinaryReader(m_memoryStream, Encoding.GetEncoding("iso-8859-1"));
             }
             catch (Exception)
             {

@@ -157,7 +157,7 @@ namespace EbenezerClientEditor.Tests
 			byte[] original = Bytes(path);
 			var form = new frmMain(new[] { path });
 
-			Edit(form, 0, "ab");
+			Edit(form, 0, "n\u00E9");
 			Edit(form, 1, "12");
 			Edit(form, 2, "8738");
 			Edit(form, 4, "12884901892");
@@ -169,7 +169,8 @@ namespace EbenezerClientEditor.Tests
 
 			Assert.DoesNotContain("*", form.Text);
 			byte[] saved = Bytes(path);
-			Assert.Equal(new byte[] { (byte)'a', (byte)'b', 0, 0, 0, 0, 0, 0 }, saved.Skip(0x10).Take(8));
+			// One byte a character, so "n\u00E9" and its padding fill the 8 bytes and no more.
+			Assert.Equal(new byte[] { (byte)'n', 0xE9, 0, 0, 0, 0, 0, 0 }, saved.Skip(0x10).Take(8));
 			Assert.Equal(1200, BitConverter.ToInt32(saved, 0x20));
 			Assert.Equal(8738, BitConverter.ToUInt16(saved, 0x24));
 			Assert.Equal(3, BitConverter.ToInt32(saved, 0x30));
