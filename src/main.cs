@@ -81,10 +81,12 @@ namespace EbenezerClientEditor
 
                 Unload();
                 // Reopening makes the new name current for later saves and writes its own .bak.
-                Load(filename);
+                if (!Load(filename))
+                    throw new Exception(FILE_NOT_LOADED);
             }
             catch
             {
+                throw;
             }
         }
 
