@@ -201,6 +201,7 @@ namespace EbenezerClientEditor
             try
             {
                 m_binaryWriter.Write(text, 0, text.Length);
+                TriggerChange();
 
                 // Pads with zero bytes up to max_length characters: "ab" with 4 becomes a, b, 0,
                 // 0.
@@ -208,8 +209,6 @@ namespace EbenezerClientEditor
                 {
                     m_binaryWriter.Write((byte)0x00);
                 }
-
-                TriggerChange();
             }
             catch
             { }
@@ -301,12 +300,11 @@ namespace EbenezerClientEditor
                 //high
                 Seek(offset);
                 m_binaryWriter.Write(higher);
+                TriggerChange();
 
                 //low
                 Seek(offset2);
                 m_binaryWriter.Write(lower);
-
-                TriggerChange();
             }
             catch
             { }
