@@ -40,10 +40,11 @@ namespace EbenezerClientEditor
                 // throw and the file size never changes. Latin-1 keeps one byte per character, so
                 // max_length counts bytes too.
                 m_memoryStream = new MemoryStream(m_file);
-                m_binaryWriter = new BinaryWriter(m_memoryStream, Encoding.GetEncoding("iso-8859-1"));
+                Encoding latin1 = Encoding.GetEncoding("iso-8859-1");
+                m_binaryWriter = new BinaryWriter(m_memoryStream, latin1);
 
                 //read from the buffer, so unsaved writes are read back
-                m_binaryReader = new BinaryReader(m_memoryStream, Encoding.GetEncoding("iso-8859-1"));
+                m_binaryReader = new BinaryReader(m_memoryStream, latin1);
             }
             catch (Exception)
             {
