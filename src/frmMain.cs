@@ -339,7 +339,7 @@ namespace EbenezerClientEditor
 			if (e.Label == null)
 				return;
 
-			bool sucess = false;
+			bool success = false;
 			var item = lvwData.Items[e.Item];
 			var type = item.SubItems[2].Text;
 			var length = Convert.ToInt32(item.SubItems[3].Text);
@@ -365,7 +365,7 @@ namespace EbenezerClientEditor
 						m_patchFile.WriteString(offset.Offset, e.Label, length);
 
 					lvwData.Items[e.Item].Text = e.Label;
-					sucess = true;
+					success = true;
 				}
 				else if (write_type != null)
 				{
@@ -379,10 +379,10 @@ namespace EbenezerClientEditor
 
 					// The value shown is the number as typed, not the scaled one that was written.
 					lvwData.Items[e.Item].Text = !displayHex ? value.ToString() : string.Format("0x{0:X}", value);
-					sucess = true;
+					success = true;
 				}
 				
-				if (sucess)
+				if (success)
 					this.Text = m_title + " *";
 			}
 			catch (Exception ex)
@@ -391,7 +391,7 @@ namespace EbenezerClientEditor
 				MessageBox.Show(ex.StackTrace);
 			}
 
-			if (!sucess)
+			if (!success)
 				MessageBox.Show("Sorry, but your input was invalid for that type. Please try again.");
 		}
 
