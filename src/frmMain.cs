@@ -243,7 +243,7 @@ namespace EbenezerClientEditor
 			if (!IdentifyFile())
 			{
 				// could not identify file
-				lblStatus.Text = string.Format("Unknown file. Please add a definition in settings.xml");
+				lblStatus.Text = "Unknown file. Please add a definition in settings.xml";
 				// An unrecognised file is unloaded, so saving and edits cannot touch it.
 				m_patchFile.Unload();
 				return;

@@ -206,7 +206,7 @@ namespace EbenezerClientEditor
 
                 // Pads with zero bytes up to max_length characters: "ab" with 4 becomes a, b, 0,
                 // 0.
-                for (int i = (int)text.Length; i < max_length; i++)
+                for (int i = text.Length; i < max_length; i++)
                 {
                     m_binaryWriter.Write((byte)0x00);
                 }
@@ -277,7 +277,7 @@ namespace EbenezerClientEditor
             {
                 // Needs a Write overload taking exactly T; if none matches, nothing is written and
                 // no change is flagged.
-                typeof(BinaryWriter).GetMethod("Write", new Type[] { Type.GetType(typeof(T).FullName) }).Invoke(m_binaryWriter, new object[] { val });
+                typeof(BinaryWriter).GetMethod("Write", new Type[] { typeof(T) }).Invoke(m_binaryWriter, new object[] { val });
                 TriggerChange();
             }
             catch
