@@ -74,21 +74,14 @@ namespace EbenezerClientEditor
         {
             BOF(); //beginning of file
 
-            try
-            {
-                FileStream newFile = new FileStream(filename, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.ReadWrite);
-                newFile.Write(m_file, 0, m_file.Length);
-                newFile.Close();
+            FileStream newFile = new FileStream(filename, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.ReadWrite);
+            newFile.Write(m_file, 0, m_file.Length);
+            newFile.Close();
 
-                Unload();
-                // Reopening makes the new name current for later saves and writes its own .bak.
-                if (!Load(filename))
-                    throw new Exception(FILE_NOT_LOADED);
-            }
-            catch
-            {
-                throw;
-            }
+            Unload();
+            // Reopening makes the new name current for later saves and writes its own .bak.
+            if (!Load(filename))
+                throw new Exception(FILE_NOT_LOADED);
         }
 
         protected virtual void Backup()
